@@ -1,0 +1,13 @@
+namespace Teleport.Models.Ratings
+{
+    [Serializable]
+    public enum WineRating
+    {
+        Platinum,
+        Gold,
+        Silver,
+        Bronze,
+        Garbage,
+        None
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Teleport.Exceptions;
+using Teleport.Local;
+
+namespace Teleport.Classification.Groups
+{
+    internal static class FPHandler
+    {
+        private static readonly HttpClient httpClient = new HttpClient();
+        private static readonly string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        private static readonly string flathubJson = Path.Combine(appDataPath, "flatpaks.json");
+
+        internal static async Task<JsonDocument> GetFlatpaks()
+        {
+            if (!File.Exists(flathubJson))
+            {
+                using (var response = await httpClient.GetAsync("https://flatpak-list.example/flathub/refs/heads/main/flatpaks.json", HttpCompletionOption.ResponseHeadersRead))
+                {
+                    response.EnsureSuccessStatusCode();
+
+                    using (var stream = await response.Content.ReadAsStreamAsync())
+                    using (var fileStream = File.Create(flathubJson))
+                    {
+                        await stream.CopyToAsync(fileStream);
+                        fileStream.Close();
+                    }
+                }
+            }
+
+            using (var fileStreamRead = File.OpenRead(flathubJson))
+            {
+                var jsonDocument = await JsonDocument.ParseAsync(fileStreamRead);
+                
+                return jsonDocument;
+            }
+        }
+    }
+}
