@@ -108,7 +108,7 @@ namespace Teleport.Classification
             if (Constants.UseCached)
                 return CacheService.ReadSavedMap();
 
-            CompatibilityMap map = [];
+            CompatibilityMap map = new();
             List<Task<CompatibilityPair>> tasks = [];
 
             foreach (string progName in progNames)
