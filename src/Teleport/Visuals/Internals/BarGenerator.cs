@@ -39,6 +39,7 @@ internal static class BarGenerator
             switch (keyValuePair.State.Type)
             {
                 case StatusType.NATIVE:
+                case StatusType.FLATPAK:
                     nativeCount++;
                     break;
                 case StatusType.PROTON:

@@ -38,6 +38,7 @@ internal static class HorizonGenerator
             switch (keyValuePair.State.Type)
             {
                 case StatusType.NATIVE:
+                case StatusType.FLATPAK:
                     nativeCount++;
                     break;
                 case StatusType.PROTON:
