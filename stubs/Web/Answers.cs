@@ -12,6 +12,9 @@ internal sealed record Answer(int Status, string ContentType, byte[] Body);
 internal static class Answers
 {
     private static readonly string DataDirectory = AppContext.BaseDirectory;
+    private static readonly List<Page> Pages =
+        JsonSerializer.Deserialize<List<Page>>(File.ReadAllText(Path.Combine(DataDirectory, "pages.json")), JsonSerializerOptions.Web)!;
+    private static readonly JsonDocument Reports = JsonDocument.Parse(File.ReadAllText(Path.Combine(DataDirectory, "reports.json")));
     private static readonly Answer NotFound = new(404, "text/plain", Encoding.UTF8.GetBytes("Not found"));
 
     internal static Answer For(string host, string target)
@@ -30,7 +33,7 @@ internal static class Answers
         if (uri.AbsolutePath.EndsWith("flatpaks.json"))
             return new Answer(200, "application/json", File.ReadAllBytes(Path.Combine(DataDirectory, "flatpaks.json")));
 
-        var page = Pages().FirstOrDefault(page => SameAddress(new Uri(page.Link), uri));
+        var page = Pages.FirstOrDefault(page => SameAddress(new Uri(page.Link), uri));
         return page == null ? NotFound
             : Html($"<h1>{WebUtility.HtmlEncode(page.Title)}</h1><p>{WebUtility.HtmlEncode(page.Text)}</p>", page.Title);
     }
@@ -38,7 +41,7 @@ internal static class Answers
     private static string SearchPage(string query)
     {
         var words = query.ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var items = Pages()
+        var items = Pages
             .Where(page => words.All(word => $"{page.Title} {page.Link} {page.Text}".Contains(word, StringComparison.OrdinalIgnoreCase)))
             .Select(page => "<li><div class=\"dd algo algo-sr\">" +
                             $"<div class=\"compTitle\"><h3><a href=\"{WebUtility.HtmlEncode(page.Link)}\">{WebUtility.HtmlEncode(page.Title)}</a></h3></div>" +
@@ -52,7 +55,7 @@ internal static class Answers
     // ProtonDB's tier from the share of "yes" verdicts among an app's reports.
     private static Answer ProtonSummary(string appId)
     {
-        var verdicts = Reports().RootElement.EnumerateArray()
+        var verdicts = Reports.RootElement.EnumerateArray()
             .Where(report => report.GetProperty("app").GetProperty("steam").GetProperty("appId").ToString() == appId)
             .Select(report => report.GetProperty("responses").TryGetProperty("verdict", out var verdict) ? verdict.GetString() : null)
             .ToList();
@@ -83,10 +86,6 @@ internal static class Answers
         new(200, "text/html; charset=utf-8",
             Encoding.UTF8.GetBytes($"<!DOCTYPE html><html><head><title>{WebUtility.HtmlEncode(title)}</title></head><body>{body}</body></html>"));
 
-    private static List<Page> Pages() =>
-        JsonSerializer.Deserialize<List<Page>>(File.ReadAllText(Path.Combine(DataDirectory, "pages.json")), JsonSerializerOptions.Web)!;
-
-    private static JsonDocument Reports() => JsonDocument.Parse(File.ReadAllText(Path.Combine(DataDirectory, "reports.json")));
 
     private sealed record Page(string Link, string Title, string Text);
 }
