@@ -1,5 +1,6 @@
 using Teleport.Classification;
 using Teleport.Classification.Groups;
+using Teleport.Exceptions;
 using Teleport.Local;
 using Teleport.Models;
 using Teleport.Models.Ratings;
@@ -43,6 +44,31 @@ public class ClassificationTests
         Assert.Equal(map.GetCompatibilityPairs().Select(pair => (pair.Name, pair.State.ToString())),
             cached.GetCompatibilityPairs().Select(pair => (pair.Name, pair.State.ToString())));
         Constants.UseCached = false;
+    }
+
+    [Fact]
+    public async Task VstFolderIsSearchedAndOneFailingProgramLeavesTheRest()
+    {
+        Constants.UseCached = false;
+        // Off Windows, VSTs' C:\Program Files\Common Files\VST\VST2 is one folder of that name here.
+        var vst2Folder = Path.GetFullPath(@"C:\Program Files\Common Files\VST\VST2");
+        Directory.CreateDirectory(vst2Folder);
+        File.WriteAllText(Path.Combine(vst2Folder, "acme synth.dll"), "");
+        try
+        {
+            Assert.True(VSTs.IsVstInstalled("Acme Synth"));
+
+            // The VST2 search throws on a name with a slash; the scan cleans a name of non-ASCII letters to "".
+            var map = await Classifier.ClassifyAllProgramsAsync(["Acme I/O Mixer", "", "7-Zip 23.01"]);
+
+            Assert.Equal(["", "7-Zip 23.01"], map.GetCompatibilityPairs().Select(pair => pair.Name));
+            Assert.Contains(Logger.GetDebugInfo().Item1, error => error.StartsWith("Problem during overall program classification"));
+        }
+        finally
+        {
+            Directory.Delete(vst2Folder, true);
+            Constants.UseCached = false;
+        }
     }
 
     [Fact]

@@ -109,26 +109,31 @@ namespace Teleport.Classification
                 return CacheService.ReadSavedMap();
 
             CompatibilityMap map = new();
-            List<Task<CompatibilityPair>> tasks = [];
+            List<Task<CompatibilityPair?>> tasks = [];
 
             foreach (string progName in progNames)
             {
-                try
+                tasks.Add(Task.Run<CompatibilityPair?>(async () =>
                 {
-                    tasks.Add(ClassifyAsync(progName));
-                }
-                catch (Exception ex)
-                {
-                    Logger.LogError("Problem during overall program classification", ex);
-                }
+                    try
+                    {
+                        return await ClassifyAsync(progName);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError("Problem during overall program classification", ex);
+                        return null;
+                    }
+                }));
             }
 
-            CompatibilityPair[] results = await Task.WhenAll(tasks);
+            CompatibilityPair?[] results = await Task.WhenAll(tasks);
 
-            foreach (CompatibilityPair res in results)
+            foreach (CompatibilityPair res in results.OfType<CompatibilityPair>())
             {
                 //* Capitalize 1st letter handling
-                res.Name = res.Name[0..1].ToUpper() + res.Name[1..];
+                if (res.Name.Length > 0)
+                    res.Name = res.Name[0..1].ToUpper() + res.Name[1..];
                 map.Add(res);
             }
 

@@ -18,7 +18,7 @@ namespace Teleport.Classification
 
             if (Directory.Exists(vstBaseDir + "VST2"))
             {
-                string[] directories = Directory.GetDirectories(vstBaseDir + "VST2");
+                string[] directories = [vstBaseDir + "VST2"];
 
                 foreach (string directory in directories)
                 {
@@ -31,7 +31,7 @@ namespace Teleport.Classification
 
             if (Directory.Exists(@"C:\Program Files\Common Files\VST3"))
             {
-                string[] directories = Directory.GetDirectories(@"C:\Program Files\Common Files\VST3");
+                string[] directories = [@"C:\Program Files\Common Files\VST3"];
 
                 foreach (string directory in directories)
                 {
