@@ -15,7 +15,8 @@ try
     AnsiConsole.Write(map.ToTable());
 
     var (bars, barsText) = await Bars.GetBarsFromCompatMap(map);
-    AnsiConsole.Write(bars);
+    if (bars.Data.Count > 0)
+        AnsiConsole.Write(bars);
     AnsiConsole.WriteLine(barsText);
 
     var (summary, summaryText) = await HorizontalSummary.GetHSummaryFromMap(map);

@@ -18,7 +18,7 @@ public class ResultTests
             map.Add(new CompatibilityPair { Name = name, State = new Status(type) { ProtonRating = proton, WineRating = wine } });
         Add("Old Tool", StatusType.NONE);
         Add("Hades", StatusType.PROTON, ProtonRating.Gold);
-        Add("Acme", StatusType.WINE, wine: WineRating.None);
+        Add("Acme <b>Labels</b> & Co", StatusType.WINE, wine: WineRating.None);
         Add("Notepad++", StatusType.WINE, wine: WineRating.Platinum);
         Add("Zed", StatusType.NATIVE);
         Add("Paint Tool", StatusType.WINE, wine: WineRating.Garbage);
@@ -79,9 +79,21 @@ public class ResultTests
         Assert.Contains("<tr data-status=\"Native\"><td>Zed</td><td><a class=\"text-success\" href=\"#\" target=\"_blank\">Native</a></td></tr>", html);
         Assert.Contains("<td>Hades</td><td><a class=\"text-warning\" href=\"https://www.google.com/search?q=Hades+linux+site%3Aprotondb.com\" target=\"_blank\">Proton - Gold</a>", html);
         Assert.Contains("<td>Serum</td><td><a class=\"text-warning\" href=\"#\" target=\"_blank\">(May work via yabridge)</a>", html);
-        Assert.Contains("<td>Notepad++</td><td><a class=\"text-info\" href=\"https://www.google.com/search?q=Notepad+++linux+site%3Aalternativeto.net\" target=\"_blank\">Wine - Platinum</a>", html);
-        Assert.Contains("<td>Acme</td><td><a class=\"text-danger\" href=\"https://www.google.com/search?q=Acme+linux+site%3Aalternativeto.net\" target=\"_blank\">No WineHQ entry found</a>", html);
+        Assert.Contains("<td>Notepad++</td><td><a class=\"text-info\" href=\"https://www.google.com/search?q=Notepad%2B%2B+linux+site%3Aalternativeto.net\" target=\"_blank\">Wine - Platinum</a>", html);
+        Assert.Contains("<td>Acme &lt;b&gt;Labels&lt;/b&gt; &amp; Co</td><td><a class=\"text-danger\" href=\"https://www.google.com/search?q=Acme%20%3Cb%3ELabels%3C%2Fb%3E%20%26%20Co+linux+site%3Aalternativeto.net\" target=\"_blank\">No WineHQ entry found</a>", html);
         Assert.DoesNotMatch(@"\{(summaryInfo|chartDataJson|programTableRows)\}", html);
+    }
+
+    [Fact]
+    public async Task EmptyMapGivesNoneOfNone()
+    {
+        var (_, barsText) = await Bars.GetBarsFromCompatMap(new CompatibilityMap());
+        var path = await ResponsiveVisualGenerator.CreateAndWriteReportFromMap(new CompatibilityMap());
+        var html = File.ReadAllText(path);
+        File.Delete(path);
+
+        Assert.Equal("0/0 (0%) of currently installed programs will run on Linux.", barsText);
+        Assert.Contains("<p>0/0 <span class=\"percentage\">(0%)</span> of currently installed programs will run on Linux</p>", html);
     }
 
     [Fact]

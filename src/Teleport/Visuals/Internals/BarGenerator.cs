@@ -123,7 +123,7 @@ internal static class BarGenerator
         // Calculate and set the final text using overall totals
         var totalCompatible = totalApplications - (borkedProtonCount + garbageWineCount + noWineCount);
         var text =
-            $"{totalCompatible}/{totalApplications} ({totalCompatible * 100 / totalApplications}%) of currently installed programs will run on Linux.";
+            $"{totalCompatible}/{totalApplications} ({totalCompatible * 100 / Math.Max(1, totalApplications)}%) of currently installed programs will run on Linux.";
         
         Constants.CurrentCompat = totalCompatible;
         Constants.CurrentTotal = totalApplications;

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Reflection;
 using Teleport.Classification;
 using Teleport.Exceptions;
@@ -83,7 +84,7 @@ internal static class ResponsiveVisualGenerator
             }
             var transformed = TemplateService.ConvertMarkupToWeb(ele.State.ToString(), name, searchEngine);
             tableRows.Add(
-                $"<tr data-status=\"{GetOrderKey(ele.State)}\"><td>{ele.Name}</td><td>{transformed}</td></tr>");
+                $"<tr data-status=\"{GetOrderKey(ele.State)}\"><td>{WebUtility.HtmlEncode(ele.Name)}</td><td>{transformed}</td></tr>");
         }
 
         var programTableRows = string.Join("", tableRows);
@@ -92,7 +93,7 @@ internal static class ResponsiveVisualGenerator
             .Replace("{programTableRows}", programTableRows)
             .Replace("{chartDataJson}", chartDataJson);
                 
-        var percentage = (Constants.CurrentCompat * 100) / Constants.CurrentTotal;
+        var percentage = (Constants.CurrentCompat * 100) / Math.Max(1, Constants.CurrentTotal);
         var content = $"{Constants.CurrentCompat}/{Constants.CurrentTotal} " +
                       $"<span class=\"percentage\">({percentage}%)</span> of currently installed programs will run on Linux";
         

@@ -7,7 +7,7 @@ internal static partial class TemplateService
     internal static UIViewableState ConvertMarkupToWeb(string spectreMarkup, string name, string searchMethod)
     {
         var link = "#";
-        if (name.Length > 0) link = $"https://www.google.com/search?q={name}+linux+site%3A{searchMethod}";
+        if (name.Length > 0) link = $"https://www.google.com/search?q={Uri.EscapeDataString(name)}+linux+site%3A{searchMethod}";
         
         return new UIViewableState
         {
