@@ -36,24 +36,21 @@ namespace Teleport.Classification.Groups
             pathOfJson = Path.Combine(ProtonData.PDBTempDirectory, ProtonData.PIIRemovedJSON);
             pdb = null; // sets static pdb to null as a failsafe 
             pathOfReportArchive = Path.Combine(ProtonData.PDBTempDirectory, ProtonData.TargetArchiveName);
-            DownloadProtonReport();
+            DownloadProtonReport().Wait();
             int attempts = 0;
             const int maxAttempts = 5;
             while (attempts < maxAttempts)
             {
                 if (Path.Exists(pathOfReportArchive))
                 {
-                    ExtractAndSetReport(); // Exit if JSON exists.
+                    ExtractAndSetReport().Wait(); // Exit if JSON exists.
                     if (Path.Exists(pathOfJson))
                     {
                         Logger.LogInfo("Proton ID Service: JSON exists");
                         return;
                     }
-                    else
-                    {
-                        attempts++;
-                    }
                 }
+                attempts++;
             }
         }
 
@@ -89,7 +86,7 @@ namespace Teleport.Classification.Groups
         /// <summary>
         /// Extract the .tar.gz file from the protondb-data repository
         /// </summary>
-        internal static async void ExtractAndSetReport()
+        internal static async Task ExtractAndSetReport()
         {
             if (pathOfJson != string.Empty)
             {
@@ -113,7 +110,7 @@ namespace Teleport.Classification.Groups
             else
             {
                 await DownloadProtonReport();
-                ExtractAndSetReport();
+                await ExtractAndSetReport();
             }
         }
 
@@ -274,7 +271,7 @@ namespace Teleport.Classification.Groups
             else
             {
                 Logger.LogError("Issue with PDB JSON, cannot be read for some reason. Extracting here anyway.");
-                ExtractAndSetReport();
+                ExtractAndSetReport().Wait();
             }
             return Task.FromResult(false);
         }
