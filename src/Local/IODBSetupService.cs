@@ -27,9 +27,11 @@ namespace Teleport.Local
          using var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
          response.EnsureSuccessStatusCode();
 
-         await using var fileStream = File.Create(destinationPath);
+         await using var fileStream = File.Create(destinationPath + ".part");
          await using var httpStream = await response.Content.ReadAsStreamAsync();
          await httpStream.CopyToAsync(fileStream);
+         fileStream.Close();
+         File.Move(destinationPath + ".part", destinationPath);
       }
 
       private static async Task ExtractTarGzAsync(string tarGzPath, string destination)

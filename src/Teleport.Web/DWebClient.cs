@@ -9,8 +9,10 @@ public sealed class DWebClient
         using var response = await httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
         response.EnsureSuccessStatusCode();
 
-        await using var fileStream = File.Create(destinationPath);
+        await using var fileStream = File.Create(destinationPath + ".part");
         await response.Content.CopyToAsync(fileStream);
+        fileStream.Close();
+        File.Move(destinationPath + ".part", destinationPath);
     }
 
     public async Task<string> Get(string url, bool logErrors)

@@ -23,11 +23,12 @@ namespace Teleport.Classification.Groups
                     response.EnsureSuccessStatusCode();
 
                     using (var stream = await response.Content.ReadAsStreamAsync())
-                    using (var fileStream = File.Create(flathubJson))
+                    using (var fileStream = File.Create(flathubJson + ".part"))
                     {
                         await stream.CopyToAsync(fileStream);
                         fileStream.Close();
                     }
+                    File.Move(flathubJson + ".part", flathubJson);
                 }
             }
 
