@@ -30,8 +30,7 @@ namespace Teleport.Models
                }
                else
                {
-                  ProtonRating? protonRating = firstPair.State.ProtonRating;
-                  firstRating = protonRating.GetValueOrDefault();
+                  firstRating = firstPair.State.ProtonRating.Value;
                }
                ProtonRating secondRating;
                if (!secondPair.State.ProtonRating.HasValue)
@@ -40,8 +39,7 @@ namespace Teleport.Models
                }
                else
                {
-                  ProtonRating? protonRating = secondPair.State.ProtonRating;
-                  secondRating = protonRating.GetValueOrDefault();
+                  secondRating = secondPair.State.ProtonRating.Value;
                }
                return firstRating.CompareTo(secondRating);
             }
@@ -54,8 +52,7 @@ namespace Teleport.Models
                }
                else
                {
-                  WineRating? wineRating = firstPair.State.WineRating;
-                  firstWineRating = wineRating.GetValueOrDefault();
+                  firstWineRating = firstPair.State.WineRating.Value;
                }
                WineRating secondWineRating;
                if (!secondPair.State.WineRating.HasValue)
@@ -64,8 +61,7 @@ namespace Teleport.Models
                }
                else
                {
-                  WineRating? wineRating = secondPair.State.WineRating;
-                  secondWineRating = wineRating.GetValueOrDefault();
+                  secondWineRating = secondPair.State.WineRating.Value;
                }
                return firstWineRating.CompareTo(secondWineRating);
             }
@@ -148,41 +144,31 @@ namespace Teleport.Models
                string wineText = "Wine";
                if (WineRating.HasValue)
                {
-                  WineRating? wineRating = WineRating;
-                  WineRating wineTarget = Ratings.WineRating.Platinum;
-                  if ((wineRating.GetValueOrDefault() == wineTarget) & wineRating.HasValue)
+                  if (WineRating == Ratings.WineRating.Platinum)
                   {
                      wineText = "[cyan]" + wineText + " - Platinum";
                   }
                   else
                   {
-                     wineRating = WineRating;
-                     wineTarget = Ratings.WineRating.Gold;
-                     if ((wineRating.GetValueOrDefault() == wineTarget) & wineRating.HasValue)
+                     if (WineRating == Ratings.WineRating.Gold)
                      {
                         wineText = "[darkgoldenrod]" + wineText + " - Gold";
                      }
                      else
                      {
-                        wineRating = WineRating;
-                        wineTarget = Ratings.WineRating.Silver;
-                        if ((wineRating.GetValueOrDefault() == wineTarget) & wineRating.HasValue)
+                        if (WineRating == Ratings.WineRating.Silver)
                         {
                            wineText = "[silver]" + wineText + " - Silver";
                         }
                         else
                         {
-                           wineRating = WineRating;
-                           wineTarget = Ratings.WineRating.Bronze;
-                           if ((wineRating.GetValueOrDefault() == wineTarget) & wineRating.HasValue)
+                           if (WineRating == Ratings.WineRating.Bronze)
                            {
                               wineText = "[orange4_1]" + wineText + " - Bronze";
                            }
                            else
                            {
-                              wineRating = WineRating;
-                              wineTarget = Ratings.WineRating.Garbage;
-                              if ((wineRating.GetValueOrDefault() == wineTarget) & wineRating.HasValue)
+                              if (WineRating == Ratings.WineRating.Garbage)
                               {
                                  wineText = "[red]" + wineText + " - Garbage";
                               }
@@ -202,41 +188,31 @@ namespace Teleport.Models
                   string protonText = "Proton";
                   if (ProtonRating.HasValue)
                   {
-                     ProtonRating? protonRating = ProtonRating;
-                     ProtonRating protonTarget = Models.Ratings.ProtonRating.Platinum;
-                     if ((protonRating.GetValueOrDefault() == protonTarget) & protonRating.HasValue)
+                     if (ProtonRating == Ratings.ProtonRating.Platinum)
                      {
                         protonText = "[cyan]" + protonText + " - Platinum";
                      }
                      else
                      {
-                        protonRating = ProtonRating;
-                        protonTarget = Models.Ratings.ProtonRating.Gold;
-                        if ((protonRating.GetValueOrDefault() == protonTarget) & protonRating.HasValue)
+                        if (ProtonRating == Ratings.ProtonRating.Gold)
                         {
                            protonText = "[darkgoldenrod]" + protonText + " - Gold";
                         }
                         else
                         {
-                           protonRating = ProtonRating;
-                           protonTarget = Models.Ratings.ProtonRating.Silver;
-                           if ((protonRating.GetValueOrDefault() == protonTarget) & protonRating.HasValue)
+                           if (ProtonRating == Ratings.ProtonRating.Silver)
                            {
                               protonText = "[silver]" + protonText + " - Silver";
                            }
                            else
                            {
-                              protonRating = ProtonRating;
-                              protonTarget = Models.Ratings.ProtonRating.Bronze;
-                              if ((protonRating.GetValueOrDefault() == protonTarget) & protonRating.HasValue)
+                              if (ProtonRating == Ratings.ProtonRating.Bronze)
                               {
                                  protonText = "[orange4_1]" + protonText + " - Bronze";
                               }
                               else
                               {
-                                 protonRating = ProtonRating;
-                                 protonTarget = Models.Ratings.ProtonRating.Borked;
-                                 if ((protonRating.GetValueOrDefault() == protonTarget) & protonRating.HasValue)
+                                 if (ProtonRating == Ratings.ProtonRating.Borked)
                                  {
                                     protonText = "[red]" + protonText + " - Borked";
                                  }
