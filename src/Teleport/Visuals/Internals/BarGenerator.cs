@@ -22,7 +22,7 @@ internal static class BarGenerator
         var goldProtonCount = 0;
         var silverProtonCount = 0;
         var bronzeProtonCount = 0;
-        var proprietaryRejectorCount = 0;
+        var yabridgeCount = 0;
         var platinumWineCount = 0;
         var goldWineCount = 0;
         var silverWineCount = 0;
@@ -33,17 +33,17 @@ internal static class BarGenerator
         var totalApplications = 0;
 
         // Parse the provided map and classify each program
-        foreach (var keyValuePair in map.GetCompatibilityPairs())
+        foreach (var pair in map.GetCompatibilityPairs())
         {
             totalApplications++;
-            switch (keyValuePair.State.Type)
+            switch (pair.State.Type)
             {
                 case StatusType.NATIVE:
                 case StatusType.FLATPAK:
                     nativeCount++;
                     break;
                 case StatusType.PROTON:
-                    switch (keyValuePair.State.ProtonRating)
+                    switch (pair.State.ProtonRating)
                     {
                         case ProtonRating.Platinum:
                             platinumProtonCount++;
@@ -64,10 +64,10 @@ internal static class BarGenerator
 
                     break;
                 case StatusType.YABRIDGE:
-                    proprietaryRejectorCount++;
+                    yabridgeCount++;
                     break;
                 case StatusType.WINE:
-                    switch (keyValuePair.State.WineRating)
+                    switch (pair.State.WineRating)
                     {
                         case WineRating.Platinum:
                             platinumWineCount++;
@@ -107,7 +107,7 @@ internal static class BarGenerator
             { Label = "[sandybrown]Proton - Bronze[/]", Value = bronzeProtonCount, Color = Color.SandyBrown });
         metrics.Add(new BarMetric
         {
-            Label = "[sandybrown](May work via yabridge)[/]", Value = proprietaryRejectorCount, Color = Color.SandyBrown
+            Label = "[sandybrown](May work via yabridge)[/]", Value = yabridgeCount, Color = Color.SandyBrown
         });
         metrics.Add(new BarMetric
             { Label = "[cyan]Wine - Platinum[/]", Value = platinumWineCount, Color = Color.Cyan3 });

@@ -21,7 +21,7 @@ internal static class HorizonGenerator
         var goldProtonCount = 0;
         var silverProtonCount = 0;
         var bronzeProtonCount = 0;
-        var proprietaryRejectorCount = 0;
+        var yabridgeCount = 0;
         var platinumWineCount = 0;
         var goldWineCount = 0;
         var silverWineCount = 0;
@@ -32,17 +32,17 @@ internal static class HorizonGenerator
         var totalApplications = 0;
 
         // Parse the provided map and classify each program.
-        foreach (var keyValuePair in map.GetCompatibilityPairs())
+        foreach (var pair in map.GetCompatibilityPairs())
         {
             totalApplications++;
-            switch (keyValuePair.State.Type)
+            switch (pair.State.Type)
             {
                 case StatusType.NATIVE:
                 case StatusType.FLATPAK:
                     nativeCount++;
                     break;
                 case StatusType.PROTON:
-                    switch (keyValuePair.State.ProtonRating)
+                    switch (pair.State.ProtonRating)
                     {
                         case ProtonRating.Platinum:
                             platinumProtonCount++;
@@ -63,10 +63,10 @@ internal static class HorizonGenerator
 
                     break;
                 case StatusType.YABRIDGE:
-                    proprietaryRejectorCount++;
+                    yabridgeCount++;
                     break;
                 case StatusType.WINE:
-                    switch (keyValuePair.State.WineRating)
+                    switch (pair.State.WineRating)
                     {
                         case WineRating.Platinum:
                             platinumWineCount++;
@@ -102,7 +102,7 @@ internal static class HorizonGenerator
             { Label = "Proton - Bronze", Value = bronzeProtonCount, Color = Color.SandyBrown });
         metrics.Add(new HorizonMetric
         {
-            Label = "(May work via yabridge)", Value = proprietaryRejectorCount, Color = Color.SandyBrown
+            Label = "(May work via yabridge)", Value = yabridgeCount, Color = Color.SandyBrown
         });
         metrics.Add(new HorizonMetric { Label = "Wine - Platinum", Value = platinumWineCount, Color = Color.Cyan3 });
         metrics.Add(new HorizonMetric { Label = "Wine - Gold", Value = goldWineCount, Color = Color.Gold1 });
