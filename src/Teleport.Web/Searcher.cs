@@ -104,22 +104,22 @@ public static class Searcher
         }
 
         var alsoTry = document.QuerySelectorAll("ol.cardReg.searchTop .compDlink li span a");
-        foreach (var relatedSeach in alsoTry)
+        foreach (var suggestion in alsoTry)
         {
             result.AlsoTry.Add(new AlsoTry
             {
-                Link = relatedSeach.GetAttribute("href"),
-                Text = relatedSeach.TextContent.Trim()
+                Link = suggestion.GetAttribute("href"),
+                Text = suggestion.TextContent.Trim()
             });
         }
 
         var relatedSearches = document.QuerySelectorAll("ol.scf.reg.searchCenterFooter tbody tr td a");
-        foreach (var relatedSeach in relatedSearches)
+        foreach (var relatedSearch in relatedSearches)
         {
             result.RelatedSearches.Add(new RelatedSearch
             {
-                Link = relatedSeach.GetAttribute("href"),
-                Text = relatedSeach.TextContent.Trim()
+                Link = relatedSearch.GetAttribute("href"),
+                Text = relatedSearch.TextContent.Trim()
             });
         }
 
