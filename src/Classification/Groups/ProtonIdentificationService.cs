@@ -258,7 +258,7 @@ namespace Teleport.Classification.Groups
             if (pdb != null)
             {
                 // We want to check whether a game is present on Proton. If it is present, we should return true. Otherwise, return false.
-                foreach (JsonElement element in pdb!.RootElement.EnumerateArray())
+                foreach (JsonElement element in pdb.RootElement.EnumerateArray())
                 {
                     if (element.TryGetProperty("app", out JsonElement appElement) &&
                         appElement.TryGetProperty("title", out JsonElement titleElement) &&

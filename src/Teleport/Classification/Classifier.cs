@@ -74,9 +74,7 @@ namespace Teleport.Classification
                 {
                     status = StatusType.WINE;
 
-                    var wRating = await WineHandler.BindCompatToRating(gradeTier);
-
-                    wineRating = wRating;
+                    wineRating = await WineHandler.BindCompatToRating(gradeTier);
                 }
             }
 

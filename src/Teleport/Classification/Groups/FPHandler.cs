@@ -34,9 +34,7 @@ namespace Teleport.Classification.Groups
 
             using (var fileStreamRead = File.OpenRead(flathubJson))
             {
-                var jsonDocument = await JsonDocument.ParseAsync(fileStreamRead);
-                
-                return jsonDocument;
+                return await JsonDocument.ParseAsync(fileStreamRead);
             }
         }
     }
