@@ -33,7 +33,7 @@ namespace Teleport.Classification
             {
                 status = StatusType.FLATPAK;
             }
-            else if ((await Natives.IsExhaustivelyNativeChecked(progName)))
+            else if (await Natives.IsExhaustivelyNativeChecked(progName))
             {
                 //! This additional check needs to be done since sites like linuxlinks do not list all apps and their platform support
                 status = StatusType.NATIVE;
@@ -52,7 +52,7 @@ namespace Teleport.Classification
                     protonRating = ProtonIdentificationService.GetProtonStatus(progName);
                 }
             }
-            else if ((await Natives.IsPackageAvailable(progName)))
+            else if (await Natives.IsPackageAvailable(progName))
             {
                 //! Native check has to go absoultely last since some apps will be found because the windows shortcuts point to files in the linux filesystem
                 status = StatusType.NATIVE;

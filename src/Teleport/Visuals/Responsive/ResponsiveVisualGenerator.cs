@@ -126,7 +126,7 @@ internal static class ResponsiveVisualGenerator
         using Stream? stream = assembly.GetManifestResourceStream(resourceName);
         if (stream is not null)
         {
-            using var reader = new StreamReader(stream);
+            using (var reader = new StreamReader(stream))
             {
                 return reader.ReadToEnd();
             }
